@@ -94,7 +94,7 @@ namespace Config
             return(list.ToArray());
         }
 
-        private System.Windows.Forms.Label AddLabel(string text, int x, int y)
+        private void AddLabel(string text, int x, int y)
         {
             System.Windows.Forms.Label label = new System.Windows.Forms.Label();
 
@@ -102,7 +102,6 @@ namespace Config
             label.Location = new System.Drawing.Point(x, y + 3);
             label.Text = text;
             this.Controls.Add(label);
-            return(label);
         }
 
         private System.Windows.Forms.Button AddButton(string text, int x, int y, System.EventHandler click)
