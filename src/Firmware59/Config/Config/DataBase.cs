@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;  //MessageBox使用
-using System.ComponentModel;  //Win32Exception使用
 using System.IO;
 
 namespace Config
@@ -608,7 +607,7 @@ namespace Config
             char[] delim = new char[]{','};
             StreamReader sr = null;
             string inputDataLine = null;
-            Win32Exception win32 = null;
+            Exception win32 = null;
 
             try
             {
@@ -637,7 +636,7 @@ namespace Config
                 }
                 sr.Close();
             }
-            catch(Win32Exception e)
+            catch(Exception e)
             {
                 win32 = e;
                 MessageBox.Show("ファイルオープンエラー" + win32);
@@ -651,7 +650,8 @@ namespace Config
             SaveFileDialog saveFileDialog1 = null;
             StreamWriter sw = null;
             int i, j;
-            Win32Exception win32 = null;
+            Exception win32 = null;
+            string oldFileName = FileName;
 
             sw = null;
             FileName = "";
@@ -661,6 +661,7 @@ namespace Config
                 saveFileDialog1.Filter = "CSV形式(*.csv)|*.csv|すべてのファイル(*.*)|*.*";
                 if (saveFileDialog1.ShowDialog() != DialogResult.OK)
                 {
+                    FileName = oldFileName;
                     return(false);
                 }
                 else
@@ -680,7 +681,7 @@ namespace Config
                     sw.Close();
                 }
             }
-            catch (Win32Exception e)
+            catch (Exception e)
             {
                 win32 = e;
                 MessageBox.Show("ファイルセーブエラー" + win32);
@@ -694,18 +695,25 @@ namespace Config
             StreamWriter sw = null;
             int i, j;
 
-            sw = new StreamWriter(FileName, false, System.Text.Encoding.GetEncoding("shift-jis"));
-            for (i = 0; i < 80; i++)
+            try
             {
-                sw.WriteLine(string.Format("{0},{1}", Convert.ToString(i), FlashBlockA[i]));/* 保存 System. 省略可 */
-            }
+                sw = new StreamWriter(FileName, false, System.Text.Encoding.GetEncoding("shift-jis"));
+                for (i = 0; i < 80; i++)
+                {
+                    sw.WriteLine(string.Format("{0},{1}", Convert.ToString(i), FlashBlockA[i]));/* 保存 System. 省略可 */
+                }
 
-            for (j = 0; j < 4; j++)
+                for (j = 0; j < 4; j++)
+                {
+                    sw.WriteLine(string.Format("{0},{1}", Convert.ToString(j), FlashBlockB[j]));/* 保存 System. 省略可 */
+                }
+
+                sw.Close();
+            }
+            catch (Exception e)
             {
-                sw.WriteLine(string.Format("{0},{1}", Convert.ToString(j), FlashBlockB[j]));/* 保存 System. 省略可 */
+                MessageBox.Show("ファイルセーブエラー" + e);
             }
-
-            sw.Close();
         }
     }
 }

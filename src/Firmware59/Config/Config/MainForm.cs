@@ -275,7 +275,10 @@ namespace Config
         private void saveAs_Click(object sender, System.EventArgs e)
         {
             WriteItems();
-            save.Enabled = database.SaveAsFile();
+            if (database.SaveAsFile())
+            {
+                save.Enabled = true;
+            }
         }
 
         internal void command_Click(object sender, System.EventArgs e)
