@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 # Stand-in for a P1500 unit (no unit can be had here): answers, on stdin/stdout, the four
-# commands that uart (src/Config2/Config.cs) sends. Memory: flash banks A-D at 0x0000-0x0FFF
+# commands that uart (src/Config/uart.cs) sends. Memory: flash banks A-D at 0x0000-0x0FFF
 # (FF at the start) and the test registers at 0x1000-0x102F (00 at the start).
 # A byte write of EA, EB, EC or ED to 0x1000 erases bank A, B, C or D.
 # Usage: p1500.py [IMAGE]   IMAGE: lines of "address,value" in hex, loaded at the start.
