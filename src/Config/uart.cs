@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.IO.Ports;
 namespace Config{
 	class uart{
@@ -29,7 +28,6 @@ namespace Config{
 			return ssPortName;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool BlockRead(e_bank bank,int adr,string portname){
 			string ssData = null;
 			int dwAdrs=0,dwCnd,dwSend;
@@ -93,7 +91,6 @@ namespace Config{
 			}
 			return true;
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool ByteRead(e_bank bank,int adr,string portname){
 			string ssData=null;
 			int dwAdrs=0,dwCnd,dwSend;
@@ -156,7 +153,6 @@ namespace Config{
 			}
 			return true;
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool BlockWrite(string []data,e_bank bank,int adr,string portname){
 			int dwAdrs=0,dwAdrs2=0,dwCnd,dwSend;
 			string strCmd=null,strCmd2=null;
@@ -232,7 +228,6 @@ namespace Config{
 			}
 			return true;
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool ByteWrite(string data,e_bank bank,int adr,string portname){
 			string ssData=null;
 			int dwAdrs=0,dwCnd,dwSend;
@@ -298,7 +293,6 @@ namespace Config{
 			}
 			return true;
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool PortClose(string portname){
 			if(port.IsOpen==true && portname !="" && nowPort==portname){
 				try{
@@ -311,7 +305,6 @@ namespace Config{
 			}
 			return true;
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool WritePort(byte []buf,int length,string portname){
 			if(nowPort!="" && nowPort!=portname){
 				try{
@@ -350,7 +343,6 @@ namespace Config{
 			}
 			return false;
 		}
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool RxPort(string portname){
 			string buf=null;
 			System.Exception ex1=null,ex2=null,ex3=null,ex4=null,ex5=null;
