@@ -64,7 +64,7 @@ namespace Config{
 					break;
 			}
 			
-			tx_buff[0] = (byte)1;//SOM
+			tx_buff[0] = 1;//SOM
 			tx_buff[1] = (byte)'1';//Command
 			tx_buff[2] = (byte)'4';//Command
 			tx_buff[3] = (byte)ssData[0];//IA3(MSB)
@@ -127,7 +127,7 @@ namespace Config{
 					break;
 			}
 			
-			tx_buff[0] = (byte)1;//SOM
+			tx_buff[0] = 1;//SOM
 			tx_buff[1] = (byte)'1';//Command
 			tx_buff[2] = (byte)'2';//Command
 			tx_buff[3] = (byte)ssData[0];//IA3(MSB)
@@ -155,7 +155,7 @@ namespace Config{
 		}
 		public bool BlockWrite(string []data,e_bank bank,int adr,string portname){
 			int dwAdrs=0,dwAdrs2=0,dwCnd,dwSend;
-			string strCmd=null,strCmd2=null;
+			string strCmd=null;
 			string ssData=null;
 			
 			switch(bank){
@@ -194,7 +194,7 @@ namespace Config{
 					break;
 			}
 			
-			tx_buff[0] = (byte)1;//SOM
+			tx_buff[0] = 1;//SOM
 			tx_buff[1] = (byte)'1';//Command
 			tx_buff[2] = (byte)'3';//Command
 			tx_buff[3] = (byte)ssData[0];//IA3(MSB)
@@ -264,7 +264,7 @@ namespace Config{
 					break;
 			}
 			
-			tx_buff[0] = (byte)1;//SOM
+			tx_buff[0] = 1;//SOM
 			tx_buff[1] = (byte)'1';//Command
 			tx_buff[2] = (byte)'1';//Command
 			tx_buff[3] = (byte)ssData[0];//IA3(MSB)
@@ -314,7 +314,6 @@ namespace Config{
 				}
 			}
 			bool err=false;
-			Exception ex1=null,ex2=null;
 			if(port.IsOpen==false && portname!="" && nowPort!=portname){
 				port.PortName = portname;
 				port.BaudRate = 9600;
@@ -324,9 +323,8 @@ namespace Config{
 					nowPort = portname;
 					port.Open();
 				}catch(Exception e){
-					ex1 = e;
 					port.Close();
-					System.Windows.Forms.MessageBox.Show("COMポートエラー"+ex1);
+					System.Windows.Forms.MessageBox.Show("COMポートエラー"+e);
 					err = true;
 				}
 			}
@@ -334,9 +332,8 @@ namespace Config{
 				try{
 					port.Write(buf,0,length);
 				}catch(Exception e){
-					ex2 = e;
 					port.Close();
-					System.Windows.Forms.MessageBox.Show("COMポートエラー"+ex2);
+					System.Windows.Forms.MessageBox.Show("COMポートエラー"+e);
 					return false;
 				}
 				return true;
@@ -344,18 +341,13 @@ namespace Config{
 			return false;
 		}
 		private bool RxPort(string portname){
-			string buf=null;
-			System.Exception ex1=null,ex2=null,ex3=null,ex4=null,ex5=null;
-			byte []check=null;
-			buf = "";
 			byte []bbuf=new byte[100];
 			this.rx_buff_length = 0;
 			if(nowPort!="" && nowPort!=portname){
 				try{
 					port.Close();
 				}catch(Exception e){
-					ex3 = e;
-					System.Windows.Forms.MessageBox.Show("COMクローズエラー"+ex3);
+					System.Windows.Forms.MessageBox.Show("COMクローズエラー"+e);
 					return false;
 				}
 			}
@@ -369,8 +361,7 @@ namespace Config{
 						nowPort = portname;
 						port.Open();
 					}catch(Exception e){
-						ex4 = e;
-						System.Windows.Forms.MessageBox.Show("COMポートエラー"+ex4);
+						System.Windows.Forms.MessageBox.Show("COMポートエラー"+e);
 						return false;
 					}
 				}
@@ -383,8 +374,7 @@ namespace Config{
 					nowPort = portname;
 					port.Open();
 				}catch(Exception e){
-					ex1 = e;
-					System.Windows.Forms.MessageBox.Show("COMポートエラー"+ex1);
+					System.Windows.Forms.MessageBox.Show("COMポートエラー"+e);
 					return false;
 				}
 			}
@@ -392,9 +382,8 @@ namespace Config{
 				try{
 					port.DiscardInBuffer();
 				}catch(Exception e){
-					ex2 = e;
 					port.Close();
-					System.Windows.Forms.MessageBox.Show("COMポートエラー"+ex2);
+					System.Windows.Forms.MessageBox.Show("COMポートエラー"+e);
 					return false;
 				}
 				this.WritePort(this.tx_buff,this.tx_length,portname);
@@ -412,20 +401,16 @@ namespace Config{
 						}
 					}
 				}catch(Exception e){
-					ex5 = e;
-					System.Windows.Forms.MessageBox.Show("COMポートエラー"+ex5);
+					System.Windows.Forms.MessageBox.Show("COMポートエラー"+e);
 					return false;
 				}
 				if(port.BytesToRead >= this.rx_cnt){
 					try{
 						port.Read(bbuf,0,this.rx_cnt);
-					}catch(Exception e){
-						ex1 = e;
+					}catch(Exception){
 						port.Close();
-						buf = string.Format("{0}",ex1);
 					}
-					check = bbuf;
-					foreach(byte c in check){
+					foreach(byte c in bbuf){
 						if(this.rx_buff_length == this.rx_cnt){
 							break;
 						}
