@@ -39,7 +39,7 @@ namespace Config
             }
         }
 
-        public bool WriteFlash(e_bank bank,Int32 adr,string data,uart serial_port)
+        public bool WriteFlash(e_bank bank,Int32 adr,string portname,uart serial_port)
         {
             string[] FlashBlock = null;
             switch(bank)
@@ -60,7 +60,7 @@ namespace Config
                     FlashBlock = FlashBlockD;
                     break;
             }
-            if(false == serial_port.BlockWrite(FlashBlock,bank,adr,data))
+            if(false == serial_port.BlockWrite(FlashBlock,bank,adr,portname))
             {
                 return(false);
             }
