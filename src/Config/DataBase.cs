@@ -74,8 +74,6 @@ namespace Config
             string tmp = null;
             string[] FlashBlock = null;
 
-            tmp = null;
-
             switch(bank)
             {
                 case e_bank.BLOCK_BANK_A:
@@ -448,7 +446,7 @@ namespace Config
                     j = j + Convert.ToInt32(FlashBlock[1],16);
                     j = j + Convert.ToInt32(FlashBlock[2],16);
                     j = ~j;
-                    sum_buff = Convert.ToInt32((byte)j).ToString("X");
+                    sum_buff = ((byte)j).ToString("X");
                     if(sum_buff.Length == 1)
                     {
                         sum_buff = '0' + sum_buff;
@@ -607,7 +605,6 @@ namespace Config
             char[] delim = new char[]{','};
             StreamReader sr = null;
             string inputDataLine = null;
-            Exception win32 = null;
 
             try
             {
@@ -619,7 +616,6 @@ namespace Config
                 }
                 FileName = openFileDialog1.FileName;
                 sr = new StreamReader(FileName, System.Text.Encoding.GetEncoding("shift-jis"));
-                text = null;
                 j = 0;
                 while ((inputDataLine = sr.ReadLine()) != null)
                 {
@@ -638,8 +634,7 @@ namespace Config
             }
             catch(Exception e)
             {
-                win32 = e;
-                MessageBox.Show("ファイルオープンエラー" + win32);
+                MessageBox.Show("ファイルオープンエラー" + e);
                 return(false);
             }
             return(true);
@@ -650,10 +645,8 @@ namespace Config
             SaveFileDialog saveFileDialog1 = null;
             StreamWriter sw = null;
             int i, j;
-            Exception win32 = null;
             string oldFileName = FileName;
 
-            sw = null;
             FileName = "";
             try
             {
@@ -683,8 +676,7 @@ namespace Config
             }
             catch (Exception e)
             {
-                win32 = e;
-                MessageBox.Show("ファイルセーブエラー" + win32);
+                MessageBox.Show("ファイルセーブエラー" + e);
                 return(false);
             }
             return(true);
