@@ -31,9 +31,8 @@ namespace Config
 
         public bool ReadTestReg(string portname,uart serial_port)
         {
-            bool result;
             int i, j;
-            string tmp = null;;
+            string tmp = null;
 
             if(true == serial_port.BlockRead(e_bank.BLOCK_TEST,0x1020,portname))
             {
@@ -68,24 +67,17 @@ namespace Config
             }
             else
             {
-                result = false;
-                return(result);
+                return(false);
             }
-            result = true;
-            return(result);
+            return(true);
         }
 
         public bool ReadTestRegSingle(Int32 adr,string portname,uart serial_port)
         {
-            bool result = true;
             int i;
             string tmp = null;
-            byte[] sum_buff;
 
-            tmp = null;
-            sum_buff = new byte[10]; ;
-
-            if(serial_port.ByteRead(e_bank.BLOCK_TEST,adr,portname) == result)
+            if(true == serial_port.ByteRead(e_bank.BLOCK_TEST,adr,portname))
             {
                 if(serial_port.rx_buff[3] > 0x40) // 0A以上はアルファベット
                 {
@@ -120,24 +112,18 @@ namespace Config
 
         private bool SendTestRegBlock(Int32 adr,string portname,uart serial_port)
         {
-            bool result;
-
-            result = false;
             if(false == serial_port.BlockWrite(TestReg,e_bank.BLOCK_TEST,adr,portname))
             {
-                return(result);
+                return(false);
             }
             return(true);
         }
 
         private bool SendTestRegSingle(Int32 adr,string portname,uart serial_port)
         {
-            bool result;
-
-            result = false;
             if(false == serial_port.ByteWrite(TestReg[adr - 0x1000],e_bank.BLOCK_TEST,adr,portname))
             {
-                return(result);
+                return(false);
             }
             return(true);
         }
